@@ -52,7 +52,7 @@ namespace SetupPermsLib
 				}
 
 				if (pLevel == null)return;
-				PermissionSet pSet = new NamedPermissionSet("LocalIntranet");
+				PermissionSet pSet = pLevel.GetNamedPermissionSet("LocalIntranet");
 				StrongNamePublicKeyBlob snb = new StrongNamePublicKeyBlob(publicKey);
 				IMembershipCondition pmc = new SiteMembershipCondition("www.norlanix.com");
 				PolicyStatement ps = new PolicyStatement(pSet);
@@ -84,7 +84,7 @@ namespace SetupPermsLib
 				}
 
 				if (pLevel == null)return;
-				PermissionSet pSet = new NamedPermissionSet("LocalIntranet");
+				PermissionSet pSet = pLevel.GetNamedPermissionSet("LocalIntranet");
 				StrongNamePublicKeyBlob snb = new StrongNamePublicKeyBlob(publicKey);
 				IMembershipCondition pmc = new SiteMembershipCondition("www.norlanix.com");
 				PolicyStatement ps = new PolicyStatement(pSet);

@@ -35,7 +35,7 @@ namespace SetupPermsLib.Tests
 			string machine = Machine();
 			Assert.Contains("Name=\"www_norlanix_com\"", machine);
 			Assert.Contains("Site=\"www.norlanix.com\"", machine);
-			Assert.Contains("Name=\"LocalIntranet\"", machine);
+			Assert.Contains("Execution\"/>\n</PermissionSet>\n</CodeGroup>", machine);
 		}
 
 		[Fact]
