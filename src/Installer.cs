@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Security;
 using System.Security.Policy;
-using System.Security.Permissions;
 using System.Configuration.Install;
 using System.ComponentModel;
 using Diag = System.Diagnostics;
@@ -15,8 +14,6 @@ namespace SetupPermsLib
 		private const string codeGroupWebsite_Description = "LocalIntranet permission set for norlanix.com";
 		private const string codeGroupWebsite_Name = "www_norlanix_com";
 		private System.ComponentModel.Container components = null;
-		// strong name public key blob placeholder
-		private byte[] publicKey = {0, 0, 0, 0};
 		public Installer()
 		{
 			// This call is required by the Designer.
@@ -53,7 +50,6 @@ namespace SetupPermsLib
 
 				if (pLevel == null)return;
 				PermissionSet pSet = pLevel.GetNamedPermissionSet("LocalIntranet");
-				StrongNamePublicKeyBlob snb = new StrongNamePublicKeyBlob(publicKey);
 				IMembershipCondition pmc = new SiteMembershipCondition("www.norlanix.com");
 				PolicyStatement ps = new PolicyStatement(pSet);
 				CodeGroup g = new UnionCodeGroup(pmc, ps);
@@ -85,7 +81,6 @@ namespace SetupPermsLib
 
 				if (pLevel == null)return;
 				PermissionSet pSet = pLevel.GetNamedPermissionSet("LocalIntranet");
-				StrongNamePublicKeyBlob snb = new StrongNamePublicKeyBlob(publicKey);
 				IMembershipCondition pmc = new SiteMembershipCondition("www.norlanix.com");
 				PolicyStatement ps = new PolicyStatement(pSet);
 				CodeGroup g = new UnionCodeGroup(pmc, ps);
